@@ -42,8 +42,9 @@ namespace ChainedUpdater
                         // update in the sequence leads to at most one check for the next.
                         if (controller.CheckForUpdate())
                         {
-                            // An update found but not yet downloaded is left alone; it is only
-                            // applied when a later first run finds it already downloaded.
+                            // The update found is downloaded, then applied, and the program
+                            // restarts into it.
+                            controller.DownloadUpdate();
                             if (controller.CurrentUpdate.IsDownloaded)
                             {
                                 controller.ApplyUpdate(ApplyUpdateOptions.NoAskApplyAndRestart);
